@@ -99,7 +99,7 @@ namespace SyroTec
                     _dbVersion = "00000";
                 // Builds major.minor.patch from fixed positions in dbVersion, skipping the
                 // character at index 1; for example "10203" becomes "1.2.03".
-                return ((_Type == VersionType.Service ? "Service " : "Melrefen ") + _MelrefenVersion + " (" + this._dbVersion.Substring(0,1) + "."+ _dbVersion.Substring(2,1) +"." + this._dbVersion.Substring(3,2) +") Release:" + _Release); 
+                return ((_Type == VersionType.MelrefenService ? "Service " : "Melrefen ") + _MelrefenVersion + " (" + this._dbVersion.Substring(0,1) + "."+ _dbVersion.Substring(2,1) +"." + this._dbVersion.Substring(3,2) +") Release:" + _Release); 
             }
         }
 

@@ -17,7 +17,7 @@ namespace SyroTec
             StartTask();
         }
         public MelrefenServerSettings InstallSettings { get; set; }
-        public InstallItem currentInstallItem { get; set; }
+        public Models.InstallItem currentInstallItem { get; set; }
 
         private void StartTask()
         {

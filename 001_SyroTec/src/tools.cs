@@ -275,7 +275,7 @@ namespace SyroTec
             }
             return r;
         }
-        public static bool WriteVersionInfo(InstallItem Item)
+        public static bool WriteVersionInfo(Models.InstallItem Item)
         {
             var r = true;
             var filename = Item.LocalPath + "\\VersionInfo.xml";
@@ -297,10 +297,10 @@ namespace SyroTec
             return r;
         }
         //list alle tilgjenglige versioner
-        public static List<InstallItem> GetAllLocalServiceSetups(string directory)
+        public static List<Models.InstallItem> GetAllLocalServiceSetups(string directory)
         {
             string[] dirs = System.IO.Directory.GetDirectories(Application.StartupPath.ToString());
-            List<InstallItem> il = new List<InstallItem>();
+            List<Models.InstallItem> il = new List<Models.InstallItem>();
             foreach (var item in dirs)
             {
                 var k = item.Split('\\');
@@ -313,9 +313,9 @@ namespace SyroTec
             }
             return il;
         }
-        public static List<InstallItem> GetLocalServiceSetups(string LocalPath)
+        public static List<Models.InstallItem> GetLocalServiceSetups(string LocalPath)
         {
-            List<InstallItem> list = new List<InstallItem>();
+            List<Models.InstallItem> list = new List<Models.InstallItem>();
             PrepareLocalPath(LocalPath);
 
             var dirs = System.IO.Directory.GetDirectories(LocalPath);
@@ -328,7 +328,7 @@ namespace SyroTec
                     {
                         Xmlconfig xconfig = new Xmlconfig(filename2, false);
                         string type = "Service";
-                        InstallItem r = new InstallItem();
+                        Models.InstallItem r = new Models.InstallItem();
                         r.dbVersion = xconfig.Settings[type]["dbVersion"].Value;
                         r.MelrefenVersion = xconfig.Settings[type]["MelrefenVersion"].Value;
                         r.Release = xconfig.Settings[type]["Release"].Value;
@@ -417,7 +417,7 @@ namespace SyroTec
             }
             return r;
         }
-        public static bool WriteRegistrySettings(MelrefenServerSettings settings, InstallItem item)
+        public static bool WriteRegistrySettings(MelrefenServerSettings settings, Models.InstallItem item)
         {
             try
             {
@@ -425,15 +425,15 @@ namespace SyroTec
                 {
                     kServer.SetValue("DatabasePath", settings.DatabasePath, RegistryValueKind.String);
                     kServer.SetValue("DocumentRootPath", settings.DocumentPath, RegistryValueKind.String);
-                    kServer.SetValue("TFServerPort", settings.MelrefenPort, RegistryValueKind.String);
-                    kServer.SetValue("MessageServerPort", settings.ServerPort, RegistryValueKind.String);
-                    kServer.SetValue("Logglevel", 0, RegistryValueKind.String);
+                    kServer.SetValue("TFServerPort", settings.MelrefenPort.ToString(), RegistryValueKind.String);
+                    kServer.SetValue("MessageServerPort", settings.ServerPort.ToString(), RegistryValueKind.String);
+                    kServer.SetValue("Logglevel", "0", RegistryValueKind.String);
                     kServer.SetValue("DbVersion", "0", RegistryValueKind.String);
                     if (item.ServiceVersion == 2)
                     {
                         kServer.SetValue("Installversion", "V.2", RegistryValueKind.String);
                         kServer.SetValue("Installdir", settings.InstallPath, RegistryValueKind.String);
-                        kServer.SetValue("Numsessions", settings.Sessions, RegistryValueKind.String);
+                        kServer.SetValue("Numsessions", settings.Sessions.ToString(), RegistryValueKind.String);
                     }
                     else
                     {
@@ -449,7 +449,7 @@ namespace SyroTec
             }
 
         }
-        public static void DownloadFile(string version, string _localPath, InstallItem _item, string _user = null, string _pass = null)
+        public static void DownloadFile(string version, string _localPath, Models.InstallItem _item, string _user = null, string _pass = null)
         {
             string _url = "http://update.vendor.example/MelrefenServer/DownloadServiceEx.php?dbver=" + _item.dbVersion + "&servicever=" + _item.ServiceVersion;
             using (WebClient wc = new WebClient())
@@ -539,9 +539,9 @@ namespace SyroTec
             return false;
         }
 
-        public static List<InstallItem> GetVersions(VersionType vt)
+        public static List<Models.InstallItem> GetVersions(VersionType vt)
         {
-            List<InstallItem> versions = new List<InstallItem>();
+            List<Models.InstallItem> versions = new List<Models.InstallItem>();
             using (WebClient wc = new WebClient())
             {
                 wc.Proxy = null;
@@ -573,7 +573,7 @@ namespace SyroTec
                     }
                     foreach (System.Xml.XmlNode item in nodes)
                     {
-                        InstallItem i = new InstallItem();
+                        Models.InstallItem i = new Models.InstallItem();
                         i.Type = vt;
                         foreach (System.Xml.XmlNode notes in item.ChildNodes)
                         {
