@@ -22,7 +22,10 @@ class Program
             return 1;
         }
 
-        string usersFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "lmclear.users");
+        // Oppdatering starts it by a path with a backslash before the name, which Mono's base
+        // directory does not split, so the folder is taken from the exe's own path.
+        string exe = typeof(Program).Assembly.Location.Replace('\\', '/');
+        string usersFile = Path.Combine(Path.GetDirectoryName(exe), "lmclear.users");
         string nl = Environment.NewLine;
         var sb = new StringBuilder();
         sb.Append("Lock Manager " + lockName + nl);

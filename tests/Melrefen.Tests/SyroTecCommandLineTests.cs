@@ -5,6 +5,7 @@ using Xunit;
 namespace Melrefen.Tests
 {
     /// <summary>SyroTec.exe's command line, run as a user runs it.</summary>
+    [Collection("Melrefen")]
     public class SyroTecCommandLineTests
     {
         private static readonly string SyroTec = TestEnv.Exe("001_SyroTec", "SyroTec");
