@@ -68,6 +68,7 @@ namespace SyroTec
 
                     XmlDocument document = new XmlDocument();
                     document.Load(strm);
+                    strm.Dispose();
 
 
                     XmlNodeList nl;

@@ -562,6 +562,7 @@ namespace SyroTec
                     }
                     System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
                     doc.Load(s);
+                    s.Dispose();
                     System.Xml.XmlNodeList nodes;
                     if (vt == VersionType.MelrefenService)
                     {

@@ -30,6 +30,7 @@ namespace Melrefen.Tests
         public void SilentInstallTakesTheLastBetaPackageAndRefusesTheSameNameAgain()
         {
             TestEnv.UpdateServer();
+            TestEnv.NoServicePackages();
             TestEnv.ServicePackage("cli-1", "12046", 1);
             TestEnv.ServicePackage("cli-2", "12047", 1);
             TestEnv.ServicePackage("cli-3", "12048", 0);
