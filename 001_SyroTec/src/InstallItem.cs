@@ -97,9 +97,9 @@ namespace SyroTec
                 // throws.
                 if (_dbVersion.Length < 5)
                     _dbVersion = "00000";
-                // Builds major.minor.patch from fixed positions in dbVersion, skipping the
-                // character at index 1; for example "10203" becomes "1.2.03".
-                return ((_Type == VersionType.MelrefenService ? "Service " : "Melrefen ") + _MelrefenVersion + " (" + this._dbVersion.Substring(0,1) + "."+ _dbVersion.Substring(2,1) +"." + this._dbVersion.Substring(3,2) +") Release:" + _Release); 
+                // Builds major.minor.patch from fixed positions in dbVersion after its first
+                // character, as tools.FormatDBVersion does; for example "12047" becomes "2.0.47".
+                return ((_Type == VersionType.MelrefenService ? "Service " : "Melrefen ") + _MelrefenVersion + " (" + this._dbVersion.Substring(1,1) + "."+ _dbVersion.Substring(2,1) +"." + this._dbVersion.Substring(3,2) +") Release:" + _Release); 
             }
         }
 

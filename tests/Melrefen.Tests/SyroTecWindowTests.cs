@@ -107,6 +107,7 @@ namespace Melrefen.Tests
                     CheckedListBox list = TestEnv.Find<CheckedListBox>(form, "lbService");
                     TestEnv.WaitFor(() => list.Items.Count > 0);
                     Assert.Equal(new[] { "12046", "12047" }, list.Items.Cast<SyroTec.Models.InstallItem>().Select(i => i.dbVersion));
+                    Assert.Equal("Service 2.0 (2.0.47) Release:3", list.Items[1].ToString());
                     Assert.Equal(new[] { "12047" }, list.CheckedItems.Cast<SyroTec.Models.InstallItem>().Select(i => i.dbVersion));
                     TestEnv.Find<CheckBox>(form, "cbShowBeta").Checked = true;
                     Assert.Equal(new[] { "12048" }, list.Items.Cast<SyroTec.Models.InstallItem>().Select(i => i.dbVersion));

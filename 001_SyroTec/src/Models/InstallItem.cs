@@ -141,7 +141,7 @@ namespace SyroTec.Models
             {
                 if (_dbVersion.Length < 5)
                     _dbVersion = "00000";
-                return ((_Type == VersionType.MelrefenService) ? "Service " : "Melrefen ") + _MelrefenVersion + " (" + _dbVersion.Substring(0, 1) + "." + _dbVersion.Substring(2, 1) + "." + _dbVersion.Substring(3, 2) + ") Release:" + _Release;
+                return ((_Type == VersionType.MelrefenService) ? "Service " : "Melrefen ") + _MelrefenVersion + " (" + _dbVersion.Substring(1, 1) + "." + _dbVersion.Substring(2, 1) + "." + _dbVersion.Substring(3, 2) + ") Release:" + _Release;
             }
         }
     }
