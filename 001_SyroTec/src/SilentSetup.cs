@@ -73,6 +73,11 @@ namespace SyroTec
                             Environment.Exit(-1);
                         }
                     }
+                    else
+                    {
+                        Console.WriteLine("FEIL: Feil ved utpakking av filer. Avbryter.");
+                        Environment.Exit(-1);
+                    }
                 }
                 else
                 {
@@ -137,6 +142,12 @@ namespace SyroTec
                 Console.WriteLine("INFO: Tjenesten mangler Installdir. Avbryter...\n");
                 return;
             }
+            // So is a service with no package for its database version.
+            if (currentInstallItem == null)
+            {
+                Console.WriteLine("INFO: Fant ingen pakke for databaseversjonen. Avbryter...\n");
+                return;
+            }
             // Any status other than "Kjører" or "Ukjent" is treated as already stopped. The
             // install directory is emptied only after the service has stopped, so files are not
             // locked.
@@ -157,15 +168,19 @@ namespace SyroTec
                 Environment.Exit(-1);
             }
 
-            // The directory is cleared before the download. If the download or extraction fails,
-            // the service is left with an empty folder.
+            Console.WriteLine("Laster ned filer .....");
+            tools.DownloadFile("20", _pakkenavn, currentInstallItem);
+
+            // The directory is cleared only after the package has been downloaded and tested, so a
+            // failed download or a broken package leaves the old files in place.
+            if (!Ionic.Zip.ZipFile.IsZipFile(_pakkenavn, true))
+            {
+                Console.WriteLine("FEIL: Feil ved utpakking av filer. Avbryter.");
+                Environment.Exit(-1);
+            }
             if (!tools.EmptyDirectory(new DirectoryInfo(servers.Installdir), true))
             {
             }
-
-
-            Console.WriteLine("Laster ned filer .....");
-            tools.DownloadFile("20", _pakkenavn, currentInstallItem);
 
             Console.WriteLine("Pakker ut filer .....");
 

@@ -62,11 +62,13 @@ namespace SyroTec
         /// <returns></returns>
         private int ReadInt32()
         {
-            // Reads one big-endian 32-bit value from the server. A single Read may return fewer
-            // than 4 bytes; any short read yields 0, which callers cannot tell apart from a real
-            // 0.
+            // Reads one big-endian 32-bit value from the server. Reads until all 4 bytes have come,
+            // as TCP may split them; a stream that ends first yields 0, which callers cannot tell
+            // apart from a real 0.
             Byte[] data = new Byte[4];
-            int i = stream.Read(data, 0, 4);
+            int i = 0, read;
+            while (i < 4 && (read = stream.Read(data, i, 4 - i)) > 0)
+                i += read;
             if (i == 4)
             {
                 // The wire order is big-endian, so on little-endian hosts the bytes are flipped
@@ -182,9 +184,9 @@ namespace SyroTec
                     int numbytes = 0;
                     while (numbytes < size)
                     {
-                        // Always asks for 512 bytes, not the remainder, so if the server sends
-                        // more data straight after the file it can be written into the file too.
-                        int read = stream.Read(buf, 0, 512);
+                        // Asks for at most the remainder, so data the server sends straight after
+                        // the file stays in the stream.
+                        int read = stream.Read(buf, 0, Math.Min(512, size - numbytes));
                         if (read <= 0)
                             break;
                         outfile.Write(buf, 0, read);
@@ -216,7 +218,9 @@ namespace SyroTec
             FileInfo fi = new FileInfo(filename);
   
             int numbytes = 0;
-            // Files of 2 GB or more overflow the int cast and send a wrong size prefix.
+            // The size prefix is 32 bits, so files of 2 GB or more are not sent.
+            if (fi.Length > int.MaxValue)
+                return false;
             int size = (int)fi.Length;
                 // The size is sent before the empty check, so the peer still receives a 0 prefix
                 // for an empty file.
@@ -248,7 +252,9 @@ namespace SyroTec
         public bool Connect()
         {
             
-            // A fresh TcpClient is made on every call; the previous one is not closed here.
+            // A fresh TcpClient is made on every call; the previous one is closed first.
+            if (client != null)
+                client.Close();
             client = new TcpClient();
             try
             {

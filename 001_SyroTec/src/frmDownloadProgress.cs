@@ -14,6 +14,7 @@ namespace SyroTec
         List<Models.InstallItem> _Items;
         int CurrentItemIndex;
         AutoResetEvent aResetEvent;
+        bool failed;
 
         public frmDownloadProgress()
         {
@@ -41,30 +42,46 @@ namespace SyroTec
 
         public void StartDownload()
         {
-            foreach(Models.InstallItem Item in _Items)
+            try
             {
-                this.Invoke(new Action(() => lbOperation.Text = "Laster ned:" + Item.FileName));
-                string url;
-                if (Item.Type == VersionType.MelrefenService)
+                foreach(Models.InstallItem Item in _Items)
                 {
-                    var service = Item.ServiceVersion.ToString();
-                    url = "http://update.vendor.example/UpdateServer/DownloadServiceEx.php?dbver=" +
-                          Item.dbVersion +
-                          "&servicever=" +
-                          service;
+                    this.Invoke(new Action(() => lbOperation.Text = "Laster ned:" + Item.FileName));
+                    string url;
+                    if (Item.Type == VersionType.MelrefenService)
+                    {
+                        var service = Item.ServiceVersion.ToString();
+                        url = "http://update.vendor.example/UpdateServer/DownloadServiceEx.php?dbver=" +
+                              Item.dbVersion +
+                              "&servicever=" +
+                              service;
+                    }
+                    else
+                    {
+                        url = "http://update.vendor.example/UpdateServer/DownloadMelrefenEx.php?dbver=" + Item.dbVersion;
+                    }
+                    DownloadFileAsync(url, Path.Combine(Item.LocalPath, Item.FileName));
+                    aResetEvent.WaitOne();
+                    CurrentItemIndex++;
+                    Application.DoEvents();
                 }
-                else
-                {
-                    url = "http://update.vendor.example/UpdateServer/DownloadMelrefenEx.php?dbver=" + Item.dbVersion;
-                }
-                DownloadFileAsync(url, Path.Combine(Item.LocalPath, Item.FileName));
-                aResetEvent.WaitOne();
-                CurrentItemIndex++;
-                Application.DoEvents();
             }
-            this.Invoke(new Action(() => lbFinished.Items.Add("All nedlasting fullført OK")));
-            MessageBox.Show("Nedlasting ferdig");
-            this.DialogResult = DialogResult.OK;
+            catch (InvalidOperationException)
+            {
+                // The dialog was closed while downloading; the remaining downloads are left.
+                return;
+            }
+            this.Invoke(new Action(() =>
+            {
+                if (failed)
+                {
+                    lbFinished.Items.Add("Nedlasting feilet");
+                    return;
+                }
+                lbFinished.Items.Add("All nedlasting fullført OK");
+                MessageBox.Show("Nedlasting ferdig");
+                this.DialogResult = DialogResult.OK;
+            }));
         }
 
         private void DownloadFileAsync(string url, string _localPath, string _user = null, string _pass = null)
@@ -91,11 +108,13 @@ namespace SyroTec
                 catch (UriFormatException ex)
                 {
                     MessageBox.Show(ex.Message);
+                    failed = true;
                     aResetEvent.Set();
                 }
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message);
+                    failed = true;
                     aResetEvent.Set();
                 }
             }
@@ -106,9 +125,17 @@ namespace SyroTec
             WebClient _client = (WebClient)sender;
             try
             {
-                tools.WriteVersionInfo(_Items[CurrentItemIndex]);
-                this.Invoke(new Action(() => lbOperation.Text = "Nedlasting fullført - " + (string)e.UserState));
-                this.Invoke(new Action(() => lbFinished.Items.Add(lbToDo.Items[0].ToString())));
+                if (e.Error != null)
+                {
+                    failed = true;
+                    MessageBox.Show(e.Error.Message);
+                }
+                else
+                {
+                    tools.WriteVersionInfo(_Items[CurrentItemIndex]);
+                    this.Invoke(new Action(() => lbOperation.Text = "Nedlasting fullført - " + (string)e.UserState));
+                    this.Invoke(new Action(() => lbFinished.Items.Add(lbToDo.Items[0].ToString())));
+                }
                 this.Invoke(new Action(() => lbToDo.Items.RemoveAt(0)));
 
                 _client.DownloadFileCompleted -= _client_DownloadFileCompleted;
@@ -121,6 +148,7 @@ namespace SyroTec
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                failed = true;
                 _client.DownloadFileCompleted -= _client_DownloadFileCompleted;
                 _client.DownloadProgressChanged -= _client_DownloadProgressChanged;
                 _client.Dispose();

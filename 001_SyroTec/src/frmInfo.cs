@@ -67,8 +67,8 @@ namespace SyroTec
                         return null;
 
                     XmlDocument document = new XmlDocument();
-                    document.Load(strm);
-                    strm.Dispose();
+                    using (strm)
+                        document.Load(strm);
 
 
                     XmlNodeList nl;
@@ -199,7 +199,7 @@ namespace SyroTec
             btnDownloadMelrefenService.Enabled = true;
             btnCheckMelrefenServiceVersion.Visible = false;
             cbSelectAllServices.Enabled = true;
-            if (LastItem > 0 && lbService.Items.Count > 0)
+            if (LastItem >= 0 && lbService.Items.Count > 0)
             {
                 lbService.SetItemChecked(lbService.Items.Count - 1, true);
             }

@@ -48,6 +48,10 @@ namespace SyroTec
 
 		private void btnInstallere_Click(object sender, EventArgs e)
 		{
+			if (cbServiceVersion.SelectedIndex < 0) {
+				lblInstallStatus.Text = "Ingen serviceversjon er valgt";
+				return;
+			}
 			Models.InstallItem item = _ServiceVersions[cbServiceVersion.SelectedIndex];
 			if (CheckParameters()) {
 				if (!File.Exists(string.Format("{0}\\{1}", item.LocalPath, "MelrefenService.zip"))) {
@@ -63,7 +67,11 @@ namespace SyroTec
 						if (InstallService(txtServerName.Text, txtInstallFolder.Text) == 0) {
 							SetServiceParameter(txtServerName.Text);
 							lblInstallStatus.Text = "Servicen er installert.";
-							WriteRegistrySettings(txtServerName.Text);
+							if (!WriteRegistrySettings(txtServerName.Text)) {
+								lblInstallStatus.Text = "Feil ved skriving av registerverdier";
+								this.Cursor = Cursors.Default;
+								return;
+							}
 							Thread.Sleep(1000);
 							this.Cursor = Cursors.Default;
 							Close();

@@ -64,7 +64,7 @@ namespace SyroTec
                 string.Format("SYSTEM\\CurrentControlSet\\Services\\{0}\\Parameters", serviceName), writeable);
             if (key == null)
             {
-                key = Registry.CurrentConfig.OpenSubKey(string.Format("{0}\\{1}", _RegRootPath, serviceName), writeable);                  
+                key = Registry.LocalMachine.OpenSubKey(string.Format("{0}\\{1}", _RegRootPath, serviceName), writeable);                  
             }
             return key;
         }
@@ -120,7 +120,7 @@ namespace SyroTec
                     srv.DbVersion = int.TryParse(kServer.GetValue("DbVersion", 0).ToString(), out dbv) ? dbv : 0;
                     srv.ServiceStatus = CheckServiceStatus(_srvName); /* Sjekker service status */
 
-                    srv.ServerVersion = kServer.GetValue("Installversion", 0)?.ToString() ?? "V.1";
+                    srv.ServerVersion = kServer.GetValue("Installversion")?.ToString() ?? "V.1";
 
                     //GetServiceParam Versjon 2
                     if (srv.ServerVersion.Equals("V.2"))
@@ -162,7 +162,8 @@ namespace SyroTec
         }
         public static string TrimServicePath(string imgPath)
         {
-            var arr = imgPath.Split(" ".ToCharArray());
+            // A quoted path ends at its closing quote, so spaces inside it are kept.
+            var arr = imgPath.StartsWith("\"") ? imgPath.Substring(1).Split('"') : imgPath.Split(" ".ToCharArray());
             var path = arr[0].TrimStart(char.Parse("\"")).TrimEnd(char.Parse("\""));
             return Path.GetDirectoryName(path);
         }
@@ -299,7 +300,7 @@ namespace SyroTec
         //list alle tilgjenglige versioner
         public static List<Models.InstallItem> GetAllLocalServiceSetups(string directory)
         {
-            string[] dirs = System.IO.Directory.GetDirectories(Application.StartupPath.ToString());
+            string[] dirs = System.IO.Directory.GetDirectories(directory);
             List<Models.InstallItem> il = new List<Models.InstallItem>();
             foreach (var item in dirs)
             {
@@ -307,7 +308,7 @@ namespace SyroTec
                 var dir = k[k.Length - 1];
                 if (dir.ToLower().Contains("setupfiles"))
                 {
-                    var r = GetLocalServiceSetups(Path.Combine(Application.StartupPath, dir));
+                    var r = GetLocalServiceSetups(Path.Combine(directory, dir));
                     il.AddRange(r);
                 }
             }
@@ -561,8 +562,8 @@ namespace SyroTec
                         return null;
                     }
                     System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
-                    doc.Load(s);
-                    s.Dispose();
+                    using (s)
+                        doc.Load(s);
                     System.Xml.XmlNodeList nodes;
                     if (vt == VersionType.MelrefenService)
                     {

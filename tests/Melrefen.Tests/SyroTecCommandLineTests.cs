@@ -75,6 +75,10 @@ namespace Melrefen.Tests
 
             Assert.Equal(0, TestEnv.Run(SyroTec, "-o -a2.0.99", TestEnv.Root, registry, out output));
             Assert.DoesNotContain("Starter oppgradering", output);
+
+            // The new server's database version is 0, and no package has it.
+            Assert.Equal(0, TestEnv.Run(SyroTec, "-o -nServer1", TestEnv.Root, registry, out output));
+            Assert.Contains("Fant ingen pakke for databaseversjonen", output);
         }
     }
 }

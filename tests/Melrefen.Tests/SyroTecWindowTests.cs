@@ -33,6 +33,24 @@ namespace Melrefen.Tests
             return item.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray();
         }
 
+        /// <summary>Closes the message boxes the download shows, and the progress dialog once it says the download failed, as the user does.</summary>
+        private static Timer CloseMessages()
+        {
+            Timer timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form open in Application.OpenForms.Cast<Form>().ToArray())
+                {
+                    ListBox finished = open is frmDownloadProgress ? TestEnv.Find<ListBox>(open, "lbFinished") : null;
+                    if ((open.Text == "" && !(open is frmInfo) && !(open is frmDownloadProgress))
+                        || (finished != null && finished.Items.Contains("Nedlasting feilet")))
+                        open.BeginInvoke(new System.Action(open.Close));
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
         [Fact]
         public void AdminWindowListsTheInstalledServers()
         {
@@ -101,7 +119,6 @@ namespace Melrefen.Tests
             try
             {
                 using (frmInfo form = new frmInfo())
-                using (Timer timer = new Timer { Interval = 100 })
                 {
                     form.Show();
                     CheckedListBox list = TestEnv.Find<CheckedListBox>(form, "lbService");
@@ -114,13 +131,8 @@ namespace Melrefen.Tests
                     TestEnv.Find<CheckBox>(form, "cbShowBeta").Checked = false;
 
                     // The download ends with a message box, which the user closes.
-                    timer.Tick += (s, e) =>
-                    {
-                        Form message = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Text == "" && !(f is frmInfo) && !(f is frmDownloadProgress));
-                        if (message != null) message.BeginInvoke(new System.Action(message.Close));
-                    };
-                    timer.Start();
-                    TestEnv.Find<Button>(form, "btnDownloadMelrefenService").PerformClick();
+                    using (CloseMessages())
+                        TestEnv.Find<Button>(form, "btnDownloadMelrefenService").PerformClick();
                     Assert.Equal(DialogResult.OK, form.DialogResult);
                 }
                 var setups = tools.GetAllLocalServiceSetups(Application.StartupPath);
@@ -132,6 +144,42 @@ namespace Melrefen.Tests
             finally
             {
                 if (Directory.Exists(SetupFiles2)) Directory.Delete(SetupFiles2, true);
+            }
+        }
+
+        [Fact]
+        public void DownloadThatFailsIsNotKeptAsASetup()
+        {
+            TestEnv.UpdateServer();
+            TestEnv.NoServicePackages();
+            TestEnv.ServicePackage("dl-4", "12049", 0);
+            File.Delete(Path.Combine(TestEnv.UpdateData, "services", "dl-4", "MelrefenService.zip"));
+            try
+            {
+                using (frmInfo form = new frmInfo())
+                {
+                    form.Show();
+                    TestEnv.WaitFor(() => TestEnv.Find<CheckedListBox>(form, "lbService").Items.Count > 0);
+                    using (CloseMessages())
+                        TestEnv.Find<Button>(form, "btnDownloadMelrefenService").PerformClick();
+                    Assert.NotEqual(DialogResult.OK, form.DialogResult);
+                }
+                Assert.Empty(tools.GetAllLocalServiceSetups(Application.StartupPath));
+            }
+            finally
+            {
+                if (Directory.Exists(SetupFiles2)) Directory.Delete(SetupFiles2, true);
+            }
+        }
+
+        [Fact]
+        public void NewServerDialogWithNoSetupSaysSo()
+        {
+            using (frmNyMelrefenService form = new frmNyMelrefenService(21600, 1650, tools.GetAllLocalServiceSetups(Application.StartupPath)))
+            {
+                form.Show();
+                TestEnv.Find<Button>(form, "btnInstallere").PerformClick();
+                Assert.Equal("Ingen serviceversjon er valgt", TestEnv.Find<Label>(form, "lblInstallStatus").Text);
             }
         }
     }

@@ -54,7 +54,9 @@ namespace SyroTec.Models
         private int ReadInt32()
         {
             byte[] buffer = new byte[4];
-            int count = stream.Read(buffer, 0, 4);
+            int count = 0, read;
+            while (count < 4 && (read = stream.Read(buffer, count, 4 - count)) > 0)
+                count += read;
             if (count == 4)
             {
                 if (BitConverter.IsLittleEndian)
@@ -110,8 +112,10 @@ namespace SyroTec.Models
             if (length > 0)
             {
                 byte[] data = new byte[length];
-                stream.Read(data, 0, length);
-                return Encoding.ASCII.GetString(data, 0, length);
+                int total = 0, read;
+                while (total < length && (read = stream.Read(data, total, length - total)) > 0)
+                    total += read;
+                return Encoding.ASCII.GetString(data, 0, total);
             }
             else
                 return null;
@@ -129,7 +133,7 @@ namespace SyroTec.Models
                     int total = 0;
                     while (total < size)
                     {
-                        int read = stream.Read(buffer, 0, 512);
+                        int read = stream.Read(buffer, 0, Math.Min(512, size - total));
                         if (read > 0)
                         {
                             fs.Write(buffer, 0, read);
@@ -160,6 +164,8 @@ namespace SyroTec.Models
                 return false;
 
             FileInfo fi = new FileInfo(filename);
+            if (fi.Length > int.MaxValue)
+                return false;
             int size = (int)fi.Length;
             WriteInt32(size);
             if (size <= 0)
@@ -181,6 +187,8 @@ namespace SyroTec.Models
 
         public bool Connect()
         {
+            if (client != null)
+                client.Close();
             client = new TcpClient();
             try
             {
