@@ -65,23 +65,22 @@ namespace SyroTec
                     CurrentItemIndex++;
                     Application.DoEvents();
                 }
+                this.Invoke(new Action(() =>
+                {
+                    if (failed)
+                    {
+                        lbFinished.Items.Add("Nedlasting feilet");
+                        return;
+                    }
+                    lbFinished.Items.Add("All nedlasting fullført OK");
+                    MessageBox.Show("Nedlasting ferdig");
+                    this.DialogResult = DialogResult.OK;
+                }));
             }
             catch (InvalidOperationException)
             {
                 // The dialog was closed while downloading; the remaining downloads are left.
-                return;
             }
-            this.Invoke(new Action(() =>
-            {
-                if (failed)
-                {
-                    lbFinished.Items.Add("Nedlasting feilet");
-                    return;
-                }
-                lbFinished.Items.Add("All nedlasting fullført OK");
-                MessageBox.Show("Nedlasting ferdig");
-                this.DialogResult = DialogResult.OK;
-            }));
         }
 
         private void DownloadFileAsync(string url, string _localPath, string _user = null, string _pass = null)
@@ -125,10 +124,11 @@ namespace SyroTec
             WebClient _client = (WebClient)sender;
             try
             {
-                if (e.Error != null)
+                if (e.Error != null || e.Cancelled)
                 {
                     failed = true;
-                    MessageBox.Show(e.Error.Message);
+                    if (!e.Cancelled)
+                        MessageBox.Show(e.Error.Message);
                 }
                 else
                 {
@@ -147,7 +147,8 @@ namespace SyroTec
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message);
+                if (!IsDisposed)
+                    MessageBox.Show(ex.Message);
                 failed = true;
                 _client.DownloadFileCompleted -= _client_DownloadFileCompleted;
                 _client.DownloadProgressChanged -= _client_DownloadProgressChanged;
@@ -161,7 +162,15 @@ namespace SyroTec
 
         public void _client_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
-            this.Invoke(new Action(() => pgDownload.Value = e.ProgressPercentage));
+            try
+            {
+                this.Invoke(new Action(() => pgDownload.Value = e.ProgressPercentage));
+            }
+            catch (InvalidOperationException)
+            {
+                // The dialog was closed, so the download is cancelled.
+                ((WebClient)sender).CancelAsync();
+            }
         }
 
         private void frmDownloadProgress_Activated(object sender, EventArgs e)

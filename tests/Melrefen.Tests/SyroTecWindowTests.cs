@@ -173,6 +173,35 @@ namespace Melrefen.Tests
         }
 
         [Fact]
+        public void ClosingTheProgressDialogCancelsTheDownload()
+        {
+            TestEnv.UpdateServer();
+            TestEnv.NoServicePackages();
+            TestEnv.ServicePackage("dl-5", "12050", 0);
+            using (FileStream zip = File.OpenWrite(Path.Combine(TestEnv.UpdateData, "services", "dl-5", "MelrefenService.zip")))
+                zip.SetLength(400 << 20);
+            try
+            {
+                using (frmInfo form = new frmInfo())
+                using (Timer timer = new Timer { Interval = 100 })
+                {
+                    form.Show();
+                    TestEnv.WaitFor(() => TestEnv.Find<CheckedListBox>(form, "lbService").Items.Count > 0);
+                    timer.Tick += (s, e) => Application.OpenForms.OfType<frmDownloadProgress>().ToList().ForEach(f => f.Close());
+                    timer.Start();
+                    TestEnv.Find<Button>(form, "btnDownloadMelrefenService").PerformClick();
+                }
+                System.DateTime end = System.DateTime.Now.AddSeconds(2);
+                TestEnv.WaitFor(() => System.DateTime.Now > end);
+                Assert.Empty(tools.GetAllLocalServiceSetups(Application.StartupPath));
+            }
+            finally
+            {
+                if (Directory.Exists(SetupFiles2)) Directory.Delete(SetupFiles2, true);
+            }
+        }
+
+        [Fact]
         public void NewServerDialogWithNoSetupSaysSo()
         {
             using (frmNyMelrefenService form = new frmNyMelrefenService(21600, 1650, tools.GetAllLocalServiceSetups(Application.StartupPath)))
