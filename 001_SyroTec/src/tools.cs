@@ -64,7 +64,7 @@ namespace SyroTec
                 string.Format("SYSTEM\\CurrentControlSet\\Services\\{0}\\Parameters", serviceName), writeable);
             if (key == null)
             {
-                key = Registry.LocalMachine.OpenSubKey(string.Format("{0}\\{1}", _RegRootPath, serviceName), writeable);                  
+                key = Registry.CurrentConfig.OpenSubKey(string.Format("{0}\\{1}", _RegRootPath, serviceName), writeable);                  
             }
             return key;
         }
