@@ -131,32 +131,31 @@ namespace Oppdatering
             m_stream.Write(data, 0, 4);                    
         }
 
-        public Int16 GetMessage()
+        public int GetMessage()
         {
             byte[] buffer = new byte[4];
             
-            int antallBytesLest = m_stream.Read(buffer, 0, 4);
+            int antallBytesLest = 0, n;
+            while (antallBytesLest < 4 && (n = m_stream.Read(buffer, antallBytesLest, 4 - antallBytesLest)) > 0)
+                antallBytesLest += n;
             if (antallBytesLest == 4)
             {
                 if (BitConverter.IsLittleEndian)
                     Array.Reverse(buffer);
 
-                // Only the first two bytes of the reversed buffer are read, so a four-byte
-                // big-endian value keeps just its low 16 bits, signed. For example, 1000 arrives
-                // as 00 00 03 E8, becomes E8 03 00 00, and reads as 1000, but any value above
-                // 32767 comes back wrong or negative.
-                return BitConverter.ToInt16(buffer, 0);
+                // The reversed buffer is read as the whole four-byte value. For example, 1000
+                // arrives as 00 00 03 E8, becomes E8 03 00 00, and reads as 1000.
+                return BitConverter.ToInt32(buffer, 0);
             }
 
-            // A short read gives 0, and callers treat 0 as "no data" or "no reply".
+            // A stream that ends before four bytes gives 0, and callers treat 0 as "no data" or
+            // "no reply".
             return 0;
         }
 
         public bool ReadFile(string filename)
         {
             bool returstatus = false;
-            // The length prefix comes through GetMessage, so a file larger than 32767 bytes cannot
-            // be announced correctly.
             int antallBytes = GetMessage();
 
             if (antallBytes > 0)
@@ -169,10 +168,11 @@ namespace Oppdatering
                     int totaltLest = 0;
 
                     // Reads in 512-byte blocks until the announced length is reached, or until the
-                    // stream ends early, in which case the error reply below is sent.
+                    // stream ends early, in which case the error reply below is sent. No block
+                    // reads past the announced length, so the next message stays in the stream.
                     while (totaltLest < antallBytes)
                     {
-                        int antallBytesLest = m_stream.Read(buffer, 0, 512);
+                        int antallBytesLest = m_stream.Read(buffer, 0, Math.Min(512, antallBytes - totaltLest));
                         if (antallBytesLest <= 0)
                             break;
 
@@ -180,8 +180,6 @@ namespace Oppdatering
                         totaltLest += antallBytesLest;
                     }
 
-                    // The last block can run past the announced length, so this checks for at
-                    // least that many bytes rather than an exact count.
                     if (totaltLest >= antallBytes)
                     {
                         SendMessage(MSG_OK);
@@ -230,9 +228,8 @@ namespace Oppdatering
 
         public void WriteString(string s)
         {
-            // Strings go out as ASCII but ReadString decodes incoming bytes as UTF-8, so non-ASCII
-            // characters do not survive a round trip through the server.
-            byte[] byteArray = Encoding.ASCII.GetBytes(s);
+            // Strings go out as UTF-8, the encoding ReadString decodes incoming bytes with.
+            byte[] byteArray = Encoding.UTF8.GetBytes(s);
             SendMessage(byteArray.Length);
             m_stream.Write(byteArray, 0, byteArray.Length);                        
         }
@@ -244,9 +241,11 @@ namespace Oppdatering
             if (n > 0)
             {
                 byte[] inBuffer = new byte[n];
-                // A single Read may return fewer than n bytes; any bytes not received stay zero in
-                // the buffer and are decoded anyway.
-                m_stream.Read(inBuffer, 0, n);
+                // A single Read may return fewer than n bytes, so reading goes on until all n have
+                // come or the stream ends.
+                int lest = 0, antall;
+                while (lest < n && (antall = m_stream.Read(inBuffer, lest, n - lest)) > 0)
+                    lest += antall;
                 return Encoding.UTF8.GetString(inBuffer, 0, n);
             }
 
@@ -265,7 +264,7 @@ namespace Oppdatering
             if (Connect())
             {
                 SendMessage(MSG_GETDBVERSION);
-                Int16 n = GetMessage();
+                Int16 n = (Int16)GetMessage();
                 Close();
 
                 return n;
@@ -317,7 +316,7 @@ namespace Oppdatering
                         if (path.ToLower().Contains(m_binary.ToLower()))
                         {
                             string keypath = string.Format(@"Software\Melrefen\Servers\{0}", service.ServiceName);
-                            RegistryKey reg = Registry.CurrentConfig.OpenSubKey(keypath, false);
+                            using (RegistryKey reg = Registry.CurrentConfig.OpenSubKey(keypath, false))
                             if (reg != null)
                             {
                                 string t = (string)reg.GetValue("TFServerPort", "");
@@ -328,7 +327,9 @@ namespace Oppdatering
                                 {
                                     // Sjekk om dette er rett tjener med en gang
 
-                                    string f = path.Substring(0, path.LastIndexOf('"'));
+                                    // The path is cut after the binary's name, so any quote or
+                                    // arguments after it are dropped.
+                                    string f = path.Substring(0, path.ToLower().IndexOf(m_binary.ToLower()) + m_binary.Length);
                                     m_path = new FileInfo(f);
                                     m_service = service;
 
@@ -420,9 +421,8 @@ namespace Oppdatering
 
                     Tools.EmptyDirectory(m_path.Directory);
 
-                    // The key here is opened by DisplayName, while FindService opens it by
-                    // ServiceName; the two must be the same for the key to be found.
-                    using (RegistryKey reg = Registry.CurrentConfig.OpenSubKey(string.Format(@"Software\Melrefen\Servers\{0}", m_service.DisplayName), true))
+                    // The key is opened by ServiceName, as FindService opens it.
+                    using (RegistryKey reg = Registry.CurrentConfig.OpenSubKey(string.Format(@"Software\Melrefen\Servers\{0}", m_service.ServiceName), true))
                     {
                         // V.1 mangler en rekke registerverdier som V.2 krever
 
@@ -511,7 +511,7 @@ namespace Oppdatering
                     reg.SetValue("DbVersion", "0", RegistryValueKind.String);
                     reg.SetValue("Installversion", server.VersionString, RegistryValueKind.String);
                     
-                    if (server.ServiceVersion == 2)
+                    if (server.ServiceVersion >= 2)
                     {   
                         reg.SetValue("Installdir", server.ServicePath, RegistryValueKind.String);
                         reg.SetValue("Numsessions", server.NumSessions, RegistryValueKind.String);
@@ -605,6 +605,7 @@ namespace Oppdatering
             XmlDocument xml = new XmlDocument();
             xml.XmlResolver = null;
             xml.Load(xr);
+            resp.Close();
 
             // Only a root element named MessageServer is matched; the last "port" child that
             // parses wins, and an unparsable value leaves the port at 0.

@@ -148,10 +148,11 @@ namespace Oppdatering
             }
 
             // The program version is raised to match a newer database minor version, keeping the
-            // build.
+            // build if it has one.
             if (m_dbVersion.Minor > m_exeVersion.Minor)
             {
-                m_exeVersion = new Version(m_dbVersion.Major, m_dbVersion.Minor, m_exeVersion.Build);
+                if (m_exeVersion.Build == -1) m_exeVersion = new Version(m_dbVersion.Major, m_dbVersion.Minor);
+                else m_exeVersion = new Version(m_dbVersion.Major, m_dbVersion.Minor, m_exeVersion.Build);
             }
 
             // Build numbers are dropped below minor 6, and within 6 they are dropped for builds 1

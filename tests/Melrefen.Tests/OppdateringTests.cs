@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Diagnostics;
+using System.Reflection;
 using System.Windows.Forms;
 using Oppdatering;
 using Xunit;
@@ -252,6 +253,50 @@ namespace Melrefen.Tests
                 Assert.Equal("Oppdateringen ble avbrutt.", StatusLine(form));
             }
             Assert.Equal("gammel", File.ReadAllText(Path.Combine(dir, "readme.txt")));
+        }
+
+        [Fact]
+        public void TwoPartProgramVersionIsRaisedToTheDatabaseVersion()
+        {
+            string dir = MelrefenFolder("rdm6.dll", 11364, "dbmodus=local");
+            File.Delete(Path.Combine(dir, "skw.exe"));
+            var skw = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("skw"), System.Reflection.Emit.AssemblyBuilderAccess.Save, dir);
+            skw.SetCustomAttribute(new System.Reflection.Emit.CustomAttributeBuilder(typeof(AssemblyFileVersionAttribute).GetConstructor(new[] { typeof(string) }), new object[] { "1.2" }));
+            skw.DefineVersionInfoResource();
+            skw.DefineDynamicModule("skw.exe", "skw.exe");
+            skw.Save("skw.exe");
+
+            MelrefenVersion installed = new MelrefenVersion();
+            installed.CheckInstalledVersion(new SystemInfo());
+            Assert.Equal(new Version(1, 3), installed.ExeVersion);
+        }
+
+        [Fact]
+        public void MessagePortCarriesNonAsciiAndLongStrings()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            MelrefenServer server = new MelrefenServer { Hostname = "localhost", MSGPort = ((IPEndPoint)listener.LocalEndpoint).Port };
+            Assert.True(server.Connect());
+            using (TcpClient peer = listener.AcceptTcpClient())
+            {
+                NetworkStream stream = peer.GetStream();
+                Func<int, byte[]> read = count =>
+                {
+                    byte[] data = new byte[count];
+                    for (int n = 0; n < count; n += stream.Read(data, n, count - n)) { }
+                    return data;
+                };
+                server.WriteString("Kjøkken");
+                int length = IPAddress.NetworkToHostOrder(BitConverter.ToInt32(read(4), 0));
+                Assert.Equal("Kjøkken", System.Text.Encoding.UTF8.GetString(read(length)));
+
+                stream.Write(BitConverter.GetBytes(IPAddress.HostToNetworkOrder(40000)), 0, 4);
+                stream.Write(new byte[40000], 0, 40000);
+                Assert.Equal(40000, server.ReadString().Length);
+            }
+            server.Dispose();
+            listener.Stop();
         }
 
         [Fact]
