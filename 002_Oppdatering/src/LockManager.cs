@@ -134,10 +134,11 @@ namespace Oppdatering
                         else if (s.ServiceName.StartsWith("LockManager") && s.Status == ServiceControllerStatus.Running)
                         {
                             string subkeyName = string.Format("SYSTEM\\CurrentControlSet\\Services\\{0}\\Parameters", s.ServiceName);
-                            RegistryKey rmKey = Registry.LocalMachine.OpenSubKey(subkeyName, false);
+                            string appPara;
                             // The port is the text after the last ":" in AppParameters. Without a
-                            // ":" it stays 1523.
-                            string appPara = (string)rmKey.GetValue("AppParameters", "");
+                            // ":", or without a Parameters key, it stays 1523.
+                            using (RegistryKey rmKey = Registry.LocalMachine.OpenSubKey(subkeyName, false))
+                                appPara = rmKey == null ? "" : (string)rmKey.GetValue("AppParameters", "");
                             int socket = 1523;
                             int ix = appPara.LastIndexOf(":");
                             if (ix > 0)
@@ -213,6 +214,7 @@ namespace Oppdatering
                 // With two entries and port 1600 the name is "LockManager2:1600". With no entries
                 // and port 1523 it is "LockManager".
                 int lmNO = key.SubKeyCount;
+                key.Close();
 
                 String lmName = "LockManager";
                 if (lmNO != 0) lmName += lmNO;
@@ -275,9 +277,9 @@ namespace Oppdatering
                     if (cmd.ToLower().Contains("lmsvc.exe"))
                     {
                         // For a path like C:\dir\lmSvc.exe" - name, the outer quotes are trimmed
-                        // first, and then everything from the remaining quote on is cut off to
-                        // leave the exe path.
-                        p = cmd.Substring(0, cmd.LastIndexOf('"'));
+                        // first, and then everything after lmSvc.exe is cut off to leave the exe
+                        // path, quoted or not.
+                        p = cmd.Substring(0, cmd.ToLower().IndexOf("lmsvc.exe") + "lmsvc.exe".Length);
                     }
                     else p = cmd;
                     DirectoryInfo loc = new DirectoryInfo(Path.GetDirectoryName(p));

@@ -170,9 +170,9 @@ namespace Oppdatering
                     }
                     catch(NullReferenceException)
                     {
-                        // A process whose ExecutablePath cannot be read ends the whole search for
-                        // this name, not just this entry.
-                        return false;
+                        // A process whose ExecutablePath cannot be read is passed over, and the
+                        // search goes on with the next one.
+                        continue;
                     }
 
                     FileInfo path = new FileInfo(tmp);
@@ -206,6 +206,7 @@ namespace Oppdatering
                 if (service.Status == ServiceControllerStatus.Running)
                 {
                     Uri melrefen = null;
+                    bool old = false;
                     string subkey = string.Format(@"SYSTEM\CurrentControlSet\Services\{0}\Parameters", service.ServiceName);
                     RegistryKey regkey = Registry.LocalMachine.OpenSubKey(subkey, false);
                     if (regkey == null)
@@ -213,14 +214,15 @@ namespace Oppdatering
                         //Try in old registry location for HTServer < 1.0.2.5
                         subkey = string.Format(@"Software\{0}", service.ServiceName);
                         // Older HTServer versions keep MelrefenPath under the current-config hive;
-                        // finding it there marks the server as old, which blocks Upgrade and
-                        // Start.
+                        // the matching server found there is marked as old, which blocks Upgrade
+                        // and Start.
                         regkey = Registry.CurrentConfig.OpenSubKey(subkey, false);
                         if (regkey == null) continue;
-                        m_oldHTServer = true;
+                        old = true;
                     }
 
                     string val = (string)regkey.GetValue("MelrefenPath", "");
+                    regkey.Close();
                     // A missing or empty MelrefenPath skips the service instead of failing on an
                     // empty Uri.
                     if (val == string.Empty) continue;
@@ -228,11 +230,12 @@ namespace Oppdatering
                     if (melrefen != null && Tools.ComparePaths(melrefen, m_PathUsedByMelrefen))
                     {
                         m_service = service;
+                        m_oldHTServer = old;
                         m_found = true;
                         m_running = true;
                         //Get path to executable via WMI:
                         string escapedServiceName = service.ServiceName.Replace("\\", "\\\\").Replace("'", "\\'");
-                        string queryString = string.Format("SELECT PathName FROM Win32_Service WHERE Name LIKE '{0}%'", escapedServiceName);
+                        string queryString = string.Format("SELECT PathName FROM Win32_Service WHERE Name = '{0}'", escapedServiceName);
                         using (ManagementObjectSearcher searcher = new ManagementObjectSearcher(queryString))
                         {
                             foreach (ManagementObject obj in searcher.Get())
@@ -301,7 +304,10 @@ namespace Oppdatering
                              if (line.ToLower().StartsWith("cordelpath="))
                              {
                                  int pos = line.LastIndexOf("=");
-                                 return new Uri(line.Substring(pos + 1));
+                                 // An empty or relative path gives null, as no path does.
+                                 Uri uri;
+                                 Uri.TryCreate(line.Substring(pos + 1), UriKind.Absolute, out uri);
+                                 return uri;
                              }
                          }
                      }

@@ -30,6 +30,9 @@ namespace Oppdatering
                 // must sit in the matching default-namespace folder.
                 using (var stream = System.Reflection.Assembly.GetEntryAssembly().GetManifestResourceStream(typeof(Program), resourceName))
                 {
+                    // An assembly that is not embedded has no stream; null lets the runtime go on
+                    // as if no handler were attached.
+                    if (stream == null) return null;
                     Byte[] assemblyData = new Byte[stream.Length];
                     stream.Read(assemblyData, 0, assemblyData.Length);
                     return Assembly.Load(assemblyData);
