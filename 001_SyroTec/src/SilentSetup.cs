@@ -44,8 +44,8 @@ namespace SyroTec
             string _pakkenavn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MelrefenService.zip");
 
             // A new install always takes the last entry flagged Beta, whatever -i chose. If no
-            // entry matches, nothing is installed and the exit code is still 0.
-            currentInstallItem = tools.GetVersions(VersionType.MelrefenService).Where(x => x.Beta == true).LastOrDefault();
+            // entry matches, or the list cannot be had, nothing is installed and the exit code is -1.
+            currentInstallItem = tools.GetVersions(VersionType.MelrefenService)?.Where(x => x.Beta == true).LastOrDefault();
             if (currentInstallItem != null)
             {
                 Console.WriteLine("Laster ned filer .....");
@@ -86,6 +86,11 @@ namespace SyroTec
                 }
                 Console.WriteLine("\n**FERDIG**");
 
+            }
+            else
+            {
+                Console.WriteLine("FEIL: Fant ingen pakke å installere");
+                Environment.Exit(-1);
             }
 
         }
@@ -133,7 +138,7 @@ namespace SyroTec
             cServers servers = tools.GetServiceParam(servicename);
             // Picks the newest package matching the service's current DB version, so an upgrade
             // never moves a service to a different database version.
-            currentInstallItem = tools.GetVersions(VersionType.MelrefenService).Where(x => x.dbVersion == dbversion.ToString()).LastOrDefault();
+            currentInstallItem = tools.GetVersions(VersionType.MelrefenService)?.Where(x => x.dbVersion == dbversion.ToString()).LastOrDefault();
             Console.WriteLine("Starter oppgradering av " + servicename);
             // A service without Installdir is only reported and skipped. This is not an error, so
             // a bulk upgrade goes on with the next server.

@@ -31,14 +31,17 @@ namespace Melrefen.Tests
         {
             TestEnv.UpdateServer();
             TestEnv.NoServicePackages();
-            TestEnv.ServicePackage("cli-1", "12046", 1);
-            TestEnv.ServicePackage("cli-2", "12047", 1);
             TestEnv.ServicePackage("cli-3", "12048", 0);
             string registry = NewRegistry();
             string folder = TestEnv.NewFolder("install");
             string args = "-i20 -f" + folder + "/Server1 -d/srv/data -t/srv -c21600 -p1650 -nServer1 -s3";
 
             string output;
+            Assert.Equal(255, TestEnv.Run(SyroTec, args, TestEnv.Root, registry, out output));
+            Assert.Contains("Fant ingen pakke å installere", output);
+
+            TestEnv.ServicePackage("cli-1", "12046", 1);
+            TestEnv.ServicePackage("cli-2", "12047", 1);
             Assert.Equal(0, TestEnv.Run(SyroTec, args, TestEnv.Root, registry, out output));
             Assert.Contains("**FERDIG**", output);
             Assert.Equal("service 12047", File.ReadAllText(Path.Combine(folder, "Server1", "MelrefenService.exe")));
