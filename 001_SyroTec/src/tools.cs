@@ -9,7 +9,7 @@ using System.ServiceProcess;
 using System.Windows.Forms;
 using VAkos;
 using SyroTec.Models;
-using Ionic.Zip;  //5. zip library Dotnetzip
+using Ionic.Zip;  // zip library DotNetZip
 
 namespace SyroTec
 {
@@ -110,12 +110,12 @@ namespace SyroTec
                     srv.DbPath = kServer.GetValue("DatabasePath")?.ToString() ?? string.Empty;
                     srv.DocumentRootPath = kServer.GetValue("DocumentRootPath", "")?.ToString() ?? string.Empty;
 
-                    int a;
-                    srv.TfPort = int.TryParse(kServer.GetValue("TFServerPort", 0).ToString(), out a) ? a : 0;
-                    int d;
-                    srv.MsgPort = int.TryParse(kServer.GetValue("MessageServerPort", 0).ToString(), out d) ? d : 0;
-                    int l;
-                    srv.Logglevel = int.TryParse(kServer.GetValue("Logglevel", 0).ToString(), out l) ? l : 0;
+                    int tfPort;
+                    srv.TfPort = int.TryParse(kServer.GetValue("TFServerPort", 0).ToString(), out tfPort) ? tfPort : 0;
+                    int msgPort;
+                    srv.MsgPort = int.TryParse(kServer.GetValue("MessageServerPort", 0).ToString(), out msgPort) ? msgPort : 0;
+                    int logglevel;
+                    srv.Logglevel = int.TryParse(kServer.GetValue("Logglevel", 0).ToString(), out logglevel) ? logglevel : 0;
                     int dbv;
                     srv.DbVersion = int.TryParse(kServer.GetValue("DbVersion", 0).ToString(), out dbv) ? dbv : 0;
                     srv.ServiceStatus = CheckServiceStatus(_srvName); /* Sjekker service status */
@@ -164,7 +164,7 @@ namespace SyroTec
         {
             // A quoted path ends at its closing quote, so spaces inside it are kept.
             var arr = imgPath.StartsWith("\"") ? imgPath.Substring(1).Split('"') : imgPath.Split(" ".ToCharArray());
-            var path = arr[0].TrimStart(char.Parse("\"")).TrimEnd(char.Parse("\""));
+            var path = arr[0].TrimStart('"').TrimEnd('"');
             return Path.GetDirectoryName(path);
         }
         public static bool RestartService(string srvname)
@@ -245,7 +245,7 @@ namespace SyroTec
                 if (kServer != null)
                 {
                     var fullname = kServer.GetValue("ImagePath", "").ToString();
-                    return TrimServicePath(fullname); ;
+                    return TrimServicePath(fullname);
                 }
                 else
                     return null;
@@ -259,19 +259,12 @@ namespace SyroTec
             {
                 try
                 {
-                    try
-                    {
-                        System.IO.Directory.CreateDirectory(LocalPath);
-                    }
-                    catch (Exception)
-                    {
-
-                        r = false;
-                    }
+                    System.IO.Directory.CreateDirectory(LocalPath);
                 }
-                finally
+                catch (Exception)
                 {
 
+                    r = false;
                 }
             }
             return r;
@@ -509,12 +502,12 @@ namespace SyroTec
             }
             return exitCode;
         }
-        public static void SetServiceParameter(string paramNavn)
+        public static void SetServiceParameter(string serviceName)
         {
-            using (RegistryKey subKey = Registry.LocalMachine.CreateSubKey(_RegServicesPath + "\\" + paramNavn))
+            using (RegistryKey subKey = Registry.LocalMachine.CreateSubKey(_RegServicesPath + "\\" + serviceName))
             {
                 var fullname = subKey.GetValue("ImagePath", "").ToString();
-                subKey.SetValue("ImagePath", string.Format("{0} {1}", fullname, paramNavn));
+                subKey.SetValue("ImagePath", string.Format("{0} {1}", fullname, serviceName));
             }
         }
         public static bool ExtractZip(string sourcePath, string destinationPath)
@@ -577,24 +570,24 @@ namespace SyroTec
                     {
                         Models.InstallItem i = new Models.InstallItem();
                         i.Type = vt;
-                        foreach (System.Xml.XmlNode notes in item.ChildNodes)
+                        foreach (System.Xml.XmlNode node in item.ChildNodes)
                         {
-                            switch (notes.Name.ToLower())
+                            switch (node.Name.ToLower())
                             {
                                 case "dbversion":
-                                    i.dbVersion = notes.InnerText;
+                                    i.dbVersion = node.InnerText;
                                     break;
                                 case "version":
                                 case "release":
-                                    i.Release = notes.InnerText;
+                                    i.Release = node.InnerText;
                                     break;
                                 case "cordelversion":
-                                    i.MelrefenVersion = notes.InnerText;
+                                    i.MelrefenVersion = node.InnerText;
                                     break;
                                 case "beta":
-                                    if(notes.InnerText.Length > 0)
+                                    if(node.InnerText.Length > 0)
                                     {
-                                        i.Beta = Convert.ToBoolean(Convert.ToInt16(notes.InnerText));
+                                        i.Beta = Convert.ToBoolean(Convert.ToInt16(node.InnerText));
                                     }
                                     else
                                     {
@@ -602,9 +595,9 @@ namespace SyroTec
                                     }
                                     break;
                                 case "serviceversion":
-                                    if (notes.InnerText.Length > 0)
+                                    if (node.InnerText.Length > 0)
                                     {
-                                        i.ServiceVersion = Convert.ToInt32(notes.InnerText);
+                                        i.ServiceVersion = Convert.ToInt32(node.InnerText);
                                     }
                                     else
                                     {
