@@ -34,7 +34,7 @@ namespace SyroTec
 		private global::System.Windows.Forms.Label lblInstallStatus;
 		private global::System.Windows.Forms.Label label7;
 		private global::System.Windows.Forms.ComboBox cbServiceVersion;
-		private global::System.Windows.Forms.Button button1;
+		private global::System.Windows.Forms.Button btnDownload;
 		private global::System.Windows.Forms.Button btnDocPath;
 		private global::System.Windows.Forms.TextBox txtDocPath;
 		private global::System.Windows.Forms.Label label6;
@@ -75,7 +75,7 @@ namespace SyroTec
 			this.btnDocPath = new global::System.Windows.Forms.Button();
 			this.txtDocPath = new global::System.Windows.Forms.TextBox();
 			this.label6 = new global::System.Windows.Forms.Label();
-			this.button1 = new global::System.Windows.Forms.Button();
+			this.btnDownload = new global::System.Windows.Forms.Button();
 			this.label7 = new global::System.Windows.Forms.Label();
 			this.cbServiceVersion = new global::System.Windows.Forms.ComboBox();
 			this.cmbLogglevel = new global::System.Windows.Forms.ComboBox();
@@ -117,7 +117,7 @@ namespace SyroTec
 			this.grpSettings.Controls.Add(this.btnDocPath);
 			this.grpSettings.Controls.Add(this.txtDocPath);
 			this.grpSettings.Controls.Add(this.label6);
-			this.grpSettings.Controls.Add(this.button1);
+			this.grpSettings.Controls.Add(this.btnDownload);
 			this.grpSettings.Controls.Add(this.label7);
 			this.grpSettings.Controls.Add(this.cbServiceVersion);
 			this.grpSettings.Controls.Add(this.cmbLogglevel);
@@ -201,15 +201,15 @@ namespace SyroTec
 			this.label6.TabIndex = 18;
 			this.label6.Text = "Velg rotkatalog for dokumenter (normalt Cordelmappen) :";
 			//
-			//button1
+			//btnDownload
 			//
-			this.button1.Image = global::SyroTec.Properties.Resources.DownloadFolder16;
-			this.button1.Location = new System.Drawing.Point(304, 35);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(23, 23);
-			this.button1.TabIndex = 15;
-			this.button1.UseVisualStyleBackColor = true;
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.btnDownload.Image = global::SyroTec.Properties.Resources.DownloadFolder16;
+			this.btnDownload.Location = new System.Drawing.Point(304, 35);
+			this.btnDownload.Name = "btnDownload";
+			this.btnDownload.Size = new System.Drawing.Size(23, 23);
+			this.btnDownload.TabIndex = 15;
+			this.btnDownload.UseVisualStyleBackColor = true;
+			this.btnDownload.Click += new System.EventHandler(this.btnDownload_Click);
 			//
 			//label7
 			//

@@ -96,10 +96,9 @@ namespace SyroTec
 
 		private void btnInstallFolder_Click(object sender, EventArgs e)
 		{
-			var innstallFolder = new FolderBrowserDialog();
-			innstallFolder.Description = "Velg Installasjons mappen for Melrefen servicen";
-			innstallFolder.SelectedPath = txtInstallFolder.Text;
-			using (var fbInstallFolder = innstallFolder) {
+			using (var fbInstallFolder = new FolderBrowserDialog()) {
+				fbInstallFolder.Description = "Velg Installasjons mappen for Melrefen servicen";
+				fbInstallFolder.SelectedPath = txtInstallFolder.Text;
 				if (fbInstallFolder.ShowDialog() == DialogResult.OK) {
 					txtInstallFolder.Text = fbInstallFolder.SelectedPath;
 				}
@@ -108,10 +107,9 @@ namespace SyroTec
 
 		private void btnDbPath_Click(object sender, EventArgs e)
 		{
-			var dbpath = new FolderBrowserDialog();
-			dbpath.Description = "Velg plassering av databasen";
-			dbpath.SelectedPath = txtDbPath.Text;
-			using (var fbDbPath = dbpath) {
+			using (var fbDbPath = new FolderBrowserDialog()) {
+				fbDbPath.Description = "Velg plassering av databasen";
+				fbDbPath.SelectedPath = txtDbPath.Text;
 				if (fbDbPath.ShowDialog() == DialogResult.OK) {
 					txtDbPath.Text = fbDbPath.SelectedPath;
 				}
@@ -120,10 +118,9 @@ namespace SyroTec
 
 		private void btnDocPath_Click(object sender, EventArgs e)
 		{
-			var docPath = new FolderBrowserDialog();
-			docPath.Description = "Velg plassering for dokumenter osv. Dette er normalt Cordelmappen.";
-			docPath.SelectedPath = txtDocPath.Text;
-			using (var fbDocPath = docPath) {
+			using (var fbDocPath = new FolderBrowserDialog()) {
+				fbDocPath.Description = "Velg plassering for dokumenter osv. Dette er normalt Cordelmappen.";
+				fbDocPath.SelectedPath = txtDocPath.Text;
 				if (fbDocPath.ShowDialog() == DialogResult.OK) {
 					txtDocPath.Text = fbDocPath.SelectedPath;
 				}
@@ -131,7 +128,7 @@ namespace SyroTec
 		}
 
 
-		private void button1_Click(object sender, EventArgs e)
+		private void btnDownload_Click(object sender, EventArgs e)
 		{
 			using (var info = new frmInfo()) {
 				info.ShowDialog();
@@ -277,14 +274,14 @@ namespace SyroTec
 
 		}
 
-		private void SetServiceParameter(string paramNavn)
+		private void SetServiceParameter(string serviceName)
 		{
-			using (RegistryKey ServiceParam = Registry.LocalMachine.CreateSubKey(string.Format("{0}\\{1}", @"SYSTEM\CurrentControlSet\services", paramNavn))) {
-				string availibleServices = ServiceParam.GetValue("ImagePath", "").ToString();
+			using (RegistryKey ServiceParam = Registry.LocalMachine.CreateSubKey(string.Format("{0}\\{1}", @"SYSTEM\CurrentControlSet\services", serviceName))) {
+				string imagePath = ServiceParam.GetValue("ImagePath", "").ToString();
 				// Appends the service name to ImagePath as a command-line argument, e.g.
 				// "C:\MelrefenServers\MelrefenServer3\MelrefenService.exe MelrefenServer3". This must
 				// run after InstallService has created the service key.
-				ServiceParam.SetValue("ImagePath", string.Format("{0} {1}", availibleServices, paramNavn));
+				ServiceParam.SetValue("ImagePath", string.Format("{0} {1}", imagePath, serviceName));
 			}
 		}
 
