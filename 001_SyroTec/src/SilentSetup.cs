@@ -102,14 +102,14 @@ namespace SyroTec
             if (InstallSettings.UpgradeAllServices)
             {
                 List<cServers> _list = tools.ListInstalledServers();
-                foreach (cServers servers in _list)
+                foreach (cServers server in _list)
                 {
                     // Servers without a message port above 0 are skipped during bulk upgrade.
-                    if (servers.MsgPort > 0)
+                    if (server.MsgPort > 0)
                     {
                         // The installed version is stored as an int and formatted before
                         // comparing, so the -a value must use the formatted form.
-                        string _dbVersion = tools.FormatDBVersion(servers.DbVersion);
+                        string _dbVersion = tools.FormatDBVersion(server.DbVersion);
                         if (!string.IsNullOrEmpty(InstallSettings.SelectedDatabaseVersion))
                         {
                             if (_dbVersion != InstallSettings.SelectedDatabaseVersion)
@@ -117,7 +117,7 @@ namespace SyroTec
                                 continue;
                             }
                         }
-                        UpgradeService(servers.Navn, servers.DbVersion);
+                        UpgradeService(server.Navn, server.DbVersion);
                     }
                 }
             }
@@ -125,24 +125,24 @@ namespace SyroTec
             {
                 if (!string.IsNullOrEmpty(InstallSettings.ServiceName))
                 {
-                    cServers _servers = tools.GetServiceParam(InstallSettings.ServiceName);
+                    cServers _server = tools.GetServiceParam(InstallSettings.ServiceName);
                     // Upgrades by name only happen when -n is given. Without it, -o does nothing
                     // and still returns 0.
-                    UpgradeService(InstallSettings.ServiceName, _servers.DbVersion);
+                    UpgradeService(InstallSettings.ServiceName, _server.DbVersion);
                 }
             }
         }
         private void UpgradeService(string servicename, int dbversion)
         {
             string _pakkenavn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MelrefenService.zip");
-            cServers servers = tools.GetServiceParam(servicename);
+            cServers server = tools.GetServiceParam(servicename);
             // Picks the newest package matching the service's current DB version, so an upgrade
             // never moves a service to a different database version.
             currentInstallItem = tools.GetVersions(VersionType.MelrefenService)?.Where(x => x.dbVersion == dbversion.ToString()).LastOrDefault();
             Console.WriteLine("Starter oppgradering av " + servicename);
             // A service without Installdir is only reported and skipped. This is not an error, so
             // a bulk upgrade goes on with the next server.
-            if (string.IsNullOrEmpty(servers.Installdir))
+            if (string.IsNullOrEmpty(server.Installdir))
             {
                 Console.WriteLine("INFO: Tjenesten mangler Installdir. Avbryter...\n");
                 return;
@@ -183,14 +183,12 @@ namespace SyroTec
                 Console.WriteLine("FEIL: Feil ved utpakking av filer. Avbryter.");
                 Environment.Exit(-1);
             }
-            if (!tools.EmptyDirectory(new DirectoryInfo(servers.Installdir), true))
-            {
-            }
+            tools.EmptyDirectory(new DirectoryInfo(server.Installdir), true);
 
             Console.WriteLine("Pakker ut filer .....");
 
 
-            if (tools.ExtractZip(_pakkenavn, servers.Installdir))
+            if (tools.ExtractZip(_pakkenavn, server.Installdir))
             {
                 // The service is restarted only if it is stopped now, which also starts services
                 // that were already stopped before the upgrade.

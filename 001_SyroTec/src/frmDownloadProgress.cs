@@ -50,11 +50,10 @@ namespace SyroTec
                     string url;
                     if (Item.Type == VersionType.MelrefenService)
                     {
-                        var service = Item.ServiceVersion.ToString();
                         url = "http://update.vendor.example/UpdateServer/DownloadServiceEx.php?dbver=" +
                               Item.dbVersion +
                               "&servicever=" +
-                              service;
+                              Item.ServiceVersion;
                     }
                     else
                     {
@@ -133,7 +132,7 @@ namespace SyroTec
                 else
                 {
                     tools.WriteVersionInfo(_Items[CurrentItemIndex]);
-                    this.Invoke(new Action(() => lbOperation.Text = "Nedlasting fullført - " + (string)e.UserState));
+                    this.Invoke(new Action(() => lbOperation.Text = "Nedlasting fullført - " + e.UserState));
                     this.Invoke(new Action(() => lbFinished.Items.Add(lbToDo.Items[0].ToString())));
                 }
                 this.Invoke(new Action(() => lbToDo.Items.RemoveAt(0)));

@@ -132,7 +132,7 @@ namespace SyroTec
 
         private void btnDownloadMelrefenService_Click(object sender, EventArgs e)
         {
-            List<Models.InstallItem> Items = new List<Models.InstallItem>(); ;
+            List<Models.InstallItem> Items = new List<Models.InstallItem>();
             foreach(Models.InstallItem installItem in lbService.CheckedItems)
             {
                 string baseFolder;
