@@ -12,16 +12,16 @@ namespace Oppdatering
 {
   public class MelrefenServerBrowser : Form
   {
-    private IContainer components = (IContainer) null;
+    private IContainer components = null;
     private ListView serverListView;
     private ColumnHeader Servername;
     private ColumnHeader TFSport;
     private ColumnHeader MelrefenPort;
     private ColumnHeader DBPath;
     private Button okButton;
-    private RadioButton radioButton1;
-    private RadioButton radioButton2;
-    private RadioButton radioButton3;
+    private RadioButton newRadioButton;
+    private RadioButton existingRadioButton;
+    private RadioButton hostRadioButton;
     private TextBox serverTextBox;
     private ColumnHeader Status;
     private GroupBox newGroupBox;
@@ -37,7 +37,7 @@ namespace Oppdatering
     private ComboBox newLoglevelComboBox;
     private NumericUpDown newMSGPortNumericUpDown;
     private NumericUpDown newTFSPortNumericUpDown;
-    private GroupBox groupBox1;
+    private GroupBox hostGroupBox;
     private Button newDBPathButton;
     private Button newServerPathButton;
     private Label label1;
@@ -63,21 +63,21 @@ namespace Oppdatering
       serverListView.Items.Clear();
       serverListView.ForeColor = SystemColors.GrayText;
       GetServers(servers);
-      foreach (MelrefenServerBrowserItem index in servers)
+      foreach (MelrefenServerBrowserItem server in servers)
       {
-        ListViewItem listitem = new ListViewItem(index.Name);
-        listitem.SubItems.Add(index.VersionString);
-	      listitem.SubItems.Add(index.TFSPort.ToString());
-	      listitem.SubItems.Add(index.MSGPort.ToString());
-	      listitem.SubItems.Add(index.DBPath);
-	      listitem.SubItems.Add(index.ServiceStatus);
-	      listitem.Tag = (object) index;
+        ListViewItem listitem = new ListViewItem(server.Name);
+        listitem.SubItems.Add(server.VersionString);
+	      listitem.SubItems.Add(server.TFSPort.ToString());
+	      listitem.SubItems.Add(server.MSGPort.ToString());
+	      listitem.SubItems.Add(server.DBPath);
+	      listitem.SubItems.Add(server.ServiceStatus);
+	      listitem.Tag = server;
 	      serverListView.Items.Add(listitem);
         // Ports only ever move up, so each ends one above the highest registered port, or stays
         // put if every registered port is lower. Example: registered TFS ports 8000 and 8005 with
         // a start of 8000 give 8006, in either order.
-        if (index.TFSPort >= SelectedServer.TFSPort) SelectedServer.TFSPort = index.TFSPort + 1;
-	      if (index.MSGPort >= SelectedServer.MSGPort) SelectedServer.MSGPort = index.MSGPort + 1;
+        if (server.TFSPort >= SelectedServer.TFSPort) SelectedServer.TFSPort = server.TFSPort + 1;
+	      if (server.MSGPort >= SelectedServer.MSGPort) SelectedServer.MSGPort = server.MSGPort + 1;
       }
       newNameTextBox.Text = SelectedServer.Name;
       newServerPathTextBox.Text = SelectedServer.ServicePath;
@@ -85,12 +85,12 @@ namespace Oppdatering
       newDocPathTextBox.Text = SelectedServer.DocumentRoot;
       // Setting Value fires the ValueChanged handlers. They write the same number back, so nothing
       // changes. A value outside 0..999999 throws ArgumentOutOfRangeException.
-      newTFSPortNumericUpDown.Value = (Decimal) SelectedServer.TFSPort;
-      newMSGPortNumericUpDown.Value = (Decimal) SelectedServer.MSGPort;
+      newTFSPortNumericUpDown.Value = SelectedServer.TFSPort;
+      newMSGPortNumericUpDown.Value = SelectedServer.MSGPort;
       // The stored level is used directly as an index into Error, Debug, Info. Values outside
       // -1..2 throw ArgumentOutOfRangeException.
       newLoglevelComboBox.SelectedIndex = SelectedServer.Loglevel;
-      newNumSessionsNumericUpDown.Value = (Decimal)SelectedServer.NumSessions;
+      newNumSessionsNumericUpDown.Value = SelectedServer.NumSessions;
       // Session count is editable only for service version 2 and above.
       if (SelectedServer.ServiceVersion <= 1)
       {
@@ -103,8 +103,8 @@ namespace Oppdatering
       serverTextBox.Text = SelectedServer.Hostname;
       // Both port pairs on the form write the same TFSPort and MSGPort fields, so the last control
       // edited wins.
-      tfsNumericUpDown.Value = (Decimal) SelectedServer.TFSPort;
-      msgNumericUpDown.Value = (Decimal) SelectedServer.MSGPort;
+      tfsNumericUpDown.Value = SelectedServer.TFSPort;
+      msgNumericUpDown.Value = SelectedServer.MSGPort;
     }
 
     /// <summary>
@@ -118,22 +118,22 @@ namespace Oppdatering
         if (regkey == null)
           return;
         string[] subKeyNames = regkey.GetSubKeyNames();
-        foreach (string text in subKeyNames)
+        foreach (string name in subKeyNames)
         {
           // Each subkey is opened separately and disposed in the finally block, even when reading
           // it throws.
-          RegistryKey registryKey = Registry.CurrentConfig.OpenSubKey(string.Format("Software\\Melrefen\\Servers\\{0}", (object) text));
+          RegistryKey registryKey = Registry.CurrentConfig.OpenSubKey(string.Format("Software\\Melrefen\\Servers\\{0}", name));
           try
           {
             MelrefenServerBrowserItem melrefenServerBrowserItem = new MelrefenServerBrowserItem();
             // A missing value counts as version 1. The lowercase compare accepts "V.2" and "v.2"
             // alike, and any other string also falls back to 1.
-            string tmpstr = registryKey.GetValue("Installversion", (object)"V.1").ToString().ToLower();
-            if (tmpstr == "v.2")
+            string installversion = registryKey.GetValue("Installversion", "V.1").ToString().ToLower();
+            if (installversion == "v.2")
             {
               melrefenServerBrowserItem.ServiceVersion = 2;
             }
-            else if (tmpstr == "v.3")
+            else if (installversion == "v.3")
             {
               melrefenServerBrowserItem.ServiceVersion = 3;
             }
@@ -141,17 +141,17 @@ namespace Oppdatering
             {
               melrefenServerBrowserItem.ServiceVersion = 1;
             }
-            melrefenServerBrowserItem.Name = text;
+            melrefenServerBrowserItem.Name = name;
             melrefenServerBrowserItem.DBPath = registryKey.GetValue("DatabasePath").ToString();
-            melrefenServerBrowserItem.DocumentRoot = registryKey.GetValue("DocumentRootPath", (object)"").ToString();
+            melrefenServerBrowserItem.DocumentRoot = registryKey.GetValue("DocumentRootPath", "").ToString();
             // A missing port, level or session value reads as 0. A non-numeric one makes int.Parse
             // throw FormatException, which ends the listing; servers added before it stay in the
             // list.
-            melrefenServerBrowserItem.TFSPort = int.Parse(registryKey.GetValue("TFServerPort", (object) 0).ToString());
-            melrefenServerBrowserItem.MSGPort = int.Parse(registryKey.GetValue("MessageServerPort", (object) 0).ToString());
-            melrefenServerBrowserItem.Loglevel = int.Parse(registryKey.GetValue("Logglevel", (object) 0).ToString());
-            melrefenServerBrowserItem.NumSessions = int.Parse(registryKey.GetValue("Numsessions", (object) 0).ToString());
-            melrefenServerBrowserItem.ServiceStatus = Tools.ServiceRunning(text) ? "Kjører" : "Stoppet";
+            melrefenServerBrowserItem.TFSPort = int.Parse(registryKey.GetValue("TFServerPort", 0).ToString());
+            melrefenServerBrowserItem.MSGPort = int.Parse(registryKey.GetValue("MessageServerPort", 0).ToString());
+            melrefenServerBrowserItem.Loglevel = int.Parse(registryKey.GetValue("Logglevel", 0).ToString());
+            melrefenServerBrowserItem.NumSessions = int.Parse(registryKey.GetValue("Numsessions", 0).ToString());
+            melrefenServerBrowserItem.ServiceStatus = Tools.ServiceRunning(name) ? "Kjører" : "Stoppet";
             servers.Add(melrefenServerBrowserItem);
           }
           finally
@@ -163,7 +163,7 @@ namespace Oppdatering
       }
     }
 
-    private void radioButton1_CheckedChanged(object sender, EventArgs e)
+    private void newRadioButton_CheckedChanged(object sender, EventArgs e)
     {
       // CheckedChanged fires on both the button losing the check and the one gaining it, so each
       // handler only toggles its own group.
@@ -171,7 +171,7 @@ namespace Oppdatering
       okButton.Enabled = newGroupBox.Enabled;
     }
 
-    private void radioButton2_CheckedChanged(object sender, EventArgs e)
+    private void existingRadioButton_CheckedChanged(object sender, EventArgs e)
     {
       serverListView.Enabled = (sender as RadioButton).Checked;
       if (serverListView.Enabled)
@@ -193,10 +193,10 @@ namespace Oppdatering
       }
     }
 
-    private void radioButton3_CheckedChanged(object sender, EventArgs e)
+    private void hostRadioButton_CheckedChanged(object sender, EventArgs e)
     {
-      groupBox1.Enabled = (sender as RadioButton).Checked;
-      okButton.Enabled = groupBox1.Enabled;
+      hostGroupBox.Enabled = (sender as RadioButton).Checked;
+      okButton.Enabled = hostGroupBox.Enabled;
     }
 
     private void serverListView_SelectedIndexChanged(object sender, EventArgs e)
@@ -229,9 +229,9 @@ namespace Oppdatering
         }
       }
 
-      if (radioButton1.Checked) //Ny installasjon
+      if (newRadioButton.Checked) //Ny installasjon
       {
-        if (Directory.Exists((string) SelectedServer.ServicePath))
+        if (Directory.Exists(SelectedServer.ServicePath))
         {
           string str = SelectedServer.ServicePath + " eksisterer allerede. Vil du fremdeles installere en ny server i denne mappen?";
           if (MessageBox.Show(str, caption: "Mappe finnes fra før", buttons: MessageBoxButtons.OKCancel) == DialogResult.Cancel)
@@ -256,11 +256,11 @@ namespace Oppdatering
           }
         }
 
-        foreach (MelrefenServerBrowserItem index in servers)
+        foreach (MelrefenServerBrowserItem server in servers)
         {
           // Names are compared without case, so "melrefenserver" clashes with an existing
           // "MelrefenServer".
-          if (index.Name.ToLower() == SelectedServer.Name.ToLower())
+          if (server.Name.ToLower() == SelectedServer.Name.ToLower())
           {
             string s = SelectedServer.Name + " eksisterer allerede. Du må bruke et unikt navn på den nye serveren.";
             MessageBox.Show(s, "Navnet " + SelectedServer.Name + " er allerede i bruk");
@@ -274,12 +274,12 @@ namespace Oppdatering
         // holds.
         SelectedServer.Hostname = Environment.MachineName;
       }
-      else if (this.radioButton2.Checked && this.serverListView.SelectedItems.Count > 0) //Eksisterende installasjon
+      else if (this.existingRadioButton.Checked && this.serverListView.SelectedItems.Count > 0) //Eksisterende installasjon
       {
-	      MelrefenServerBrowserItem index = (MelrefenServerBrowserItem) this.serverListView.SelectedItems[0].Tag;
+	      MelrefenServerBrowserItem server = (MelrefenServerBrowserItem) this.serverListView.SelectedItems[0].Tag;
 	      // The warning concerns the "ss" folder under the chosen server's database path, not the
 	      // path itself.
-	      string str = Path.Combine(index.DBPath, "ss");
+	      string str = Path.Combine(server.DBPath, "ss");
         if (Directory.Exists(str))
         {
           string s = str + " eksisterer allerede. Vil du fremdeles installere en ny database i denne mappen?";
@@ -291,20 +291,20 @@ namespace Oppdatering
         }
 	      // The existing server's settings replace what was typed in the new-server fields.
 	      // NumSessions is not copied.
-	      SelectedServer.Name = index.Name;
-	      SelectedServer.DBPath = index.DBPath;
-	      SelectedServer.DocumentRoot = index.DocumentRoot;
-	      SelectedServer.Loglevel = index.Loglevel;
-	      SelectedServer.MSGPort = index.MSGPort;
-	      SelectedServer.TFSPort = index.TFSPort;
-	      SelectedServer.ServicePath = index.ServicePath;
+	      SelectedServer.Name = server.Name;
+	      SelectedServer.DBPath = server.DBPath;
+	      SelectedServer.DocumentRoot = server.DocumentRoot;
+	      SelectedServer.Loglevel = server.Loglevel;
+	      SelectedServer.MSGPort = server.MSGPort;
+	      SelectedServer.TFSPort = server.TFSPort;
+	      SelectedServer.ServicePath = server.ServicePath;
 	      SelectedServer.Type = MelrefenServerBrowserItem.ServerType.Existing;
 	      SelectedServer.Hostname = Environment.MachineName;
       }
 
       // In host mode the hostname and ports were already written by their TextChanged and
       // ValueChanged handlers. Only Type is set here.
-      if (this.radioButton3.Checked)
+      if (this.hostRadioButton.Checked)
         SelectedServer.Type = MelrefenServerBrowserItem.ServerType.Host;
       this.Close();
     }
@@ -346,7 +346,7 @@ namespace Oppdatering
 
     private void newMSGPortNumericUpDown_ValueChanged(object sender, EventArgs e)
     {
-      if ((Decimal) SelectedServer.MSGPort != (sender as NumericUpDown).Value)
+      if (SelectedServer.MSGPort != (sender as NumericUpDown).Value)
       {
         SelectedServer.MSGPort = (int)(sender as NumericUpDown).Value;
       }
@@ -354,7 +354,7 @@ namespace Oppdatering
 
     private void newTFSPortNumericUpDown_ValueChanged(object sender, EventArgs e)
     {
-      if ((Decimal) SelectedServer.TFSPort != (sender as NumericUpDown).Value)
+      if (SelectedServer.TFSPort != (sender as NumericUpDown).Value)
       {
         SelectedServer.TFSPort = (int)(sender as NumericUpDown).Value;
       }
@@ -370,7 +370,7 @@ namespace Oppdatering
 
     private void tfsNumericUpDown_ValueChanged(object sender, EventArgs e)
     {
-      if ((Decimal) SelectedServer.TFSPort != (sender as NumericUpDown).Value)
+      if (SelectedServer.TFSPort != (sender as NumericUpDown).Value)
       {
         SelectedServer.TFSPort = (int)(sender as NumericUpDown).Value;
       }
@@ -378,7 +378,7 @@ namespace Oppdatering
 
     private void msgNumericUpDown_ValueChanged(object sender, EventArgs e)
     {
-      if ((Decimal) SelectedServer.MSGPort != (sender as NumericUpDown).Value)
+      if (SelectedServer.MSGPort != (sender as NumericUpDown).Value)
       {
         SelectedServer.MSGPort = (int)(sender as NumericUpDown).Value;
       }
@@ -423,7 +423,7 @@ namespace Oppdatering
 
     private void newNumSessionsNumericUpDown_ValueChanged(object sender, EventArgs e)
     {
-      if ((Decimal)SelectedServer.NumSessions != (sender as NumericUpDown).Value)
+      if (SelectedServer.NumSessions != (sender as NumericUpDown).Value)
       {
         SelectedServer.NumSessions = (int)(sender as NumericUpDown).Value;
       }
@@ -446,9 +446,9 @@ namespace Oppdatering
       this.DBPath = new System.Windows.Forms.ColumnHeader();
       this.Status = new System.Windows.Forms.ColumnHeader();
       this.okButton = new System.Windows.Forms.Button();
-      this.radioButton1 = new System.Windows.Forms.RadioButton();
-      this.radioButton2 = new System.Windows.Forms.RadioButton();
-      this.radioButton3 = new System.Windows.Forms.RadioButton();
+      this.newRadioButton = new System.Windows.Forms.RadioButton();
+      this.existingRadioButton = new System.Windows.Forms.RadioButton();
+      this.hostRadioButton = new System.Windows.Forms.RadioButton();
       this.serverTextBox = new System.Windows.Forms.TextBox();
       this.newGroupBox = new System.Windows.Forms.GroupBox();
       this.newNumSessionsNumericUpDown = new System.Windows.Forms.NumericUpDown();
@@ -470,7 +470,7 @@ namespace Oppdatering
       this.label4 = new System.Windows.Forms.Label();
       this.label3 = new System.Windows.Forms.Label();
       this.label2 = new System.Windows.Forms.Label();
-      this.groupBox1 = new System.Windows.Forms.GroupBox();
+      this.hostGroupBox = new System.Windows.Forms.GroupBox();
       this.msgNumericUpDown = new System.Windows.Forms.NumericUpDown();
       this.label1 = new System.Windows.Forms.Label();
       this.tfsNumericUpDown = new System.Windows.Forms.NumericUpDown();
@@ -481,7 +481,7 @@ namespace Oppdatering
       ((System.ComponentModel.ISupportInitialize)(this.newNumSessionsNumericUpDown)).BeginInit();
       ((System.ComponentModel.ISupportInitialize)(this.newMSGPortNumericUpDown)).BeginInit();
       ((System.ComponentModel.ISupportInitialize)(this.newTFSPortNumericUpDown)).BeginInit();
-      this.groupBox1.SuspendLayout();
+      this.hostGroupBox.SuspendLayout();
       ((System.ComponentModel.ISupportInitialize)(this.msgNumericUpDown)).BeginInit();
       ((System.ComponentModel.ISupportInitialize)(this.tfsNumericUpDown)).BeginInit();
       this.SuspendLayout();
@@ -557,41 +557,41 @@ namespace Oppdatering
       this.okButton.UseVisualStyleBackColor = true;
       this.okButton.Click += new System.EventHandler(this.okButton_Click);
       // 
-      // radioButton1
+      // newRadioButton
       // 
-      this.radioButton1.AutoSize = true;
-      this.radioButton1.Checked = true;
-      this.radioButton1.Location = new System.Drawing.Point(11, 11);
-      this.radioButton1.Name = "radioButton1";
-      this.radioButton1.Size = new System.Drawing.Size(74, 17);
-      this.radioButton1.TabIndex = 3;
-      this.radioButton1.TabStop = true;
-      this.radioButton1.Text = "Opprett ny";
-      this.radioButton1.UseVisualStyleBackColor = true;
-      this.radioButton1.CheckedChanged += new System.EventHandler(this.radioButton1_CheckedChanged);
+      this.newRadioButton.AutoSize = true;
+      this.newRadioButton.Checked = true;
+      this.newRadioButton.Location = new System.Drawing.Point(11, 11);
+      this.newRadioButton.Name = "newRadioButton";
+      this.newRadioButton.Size = new System.Drawing.Size(74, 17);
+      this.newRadioButton.TabIndex = 3;
+      this.newRadioButton.TabStop = true;
+      this.newRadioButton.Text = "Opprett ny";
+      this.newRadioButton.UseVisualStyleBackColor = true;
+      this.newRadioButton.CheckedChanged += new System.EventHandler(this.newRadioButton_CheckedChanged);
       // 
-      // radioButton2
+      // existingRadioButton
       // 
-      this.radioButton2.AutoSize = true;
-      this.radioButton2.Location = new System.Drawing.Point(11, 172);
-      this.radioButton2.Name = "radioButton2";
-      this.radioButton2.Size = new System.Drawing.Size(141, 17);
-      this.radioButton2.TabIndex = 4;
-      this.radioButton2.Text = "Bruk eksisterende (lokal)";
-      this.radioButton2.UseVisualStyleBackColor = true;
-      this.radioButton2.CheckedChanged += new System.EventHandler(this.radioButton2_CheckedChanged);
+      this.existingRadioButton.AutoSize = true;
+      this.existingRadioButton.Location = new System.Drawing.Point(11, 172);
+      this.existingRadioButton.Name = "existingRadioButton";
+      this.existingRadioButton.Size = new System.Drawing.Size(141, 17);
+      this.existingRadioButton.TabIndex = 4;
+      this.existingRadioButton.Text = "Bruk eksisterende (lokal)";
+      this.existingRadioButton.UseVisualStyleBackColor = true;
+      this.existingRadioButton.CheckedChanged += new System.EventHandler(this.existingRadioButton_CheckedChanged);
       // 
-      // radioButton3
+      // hostRadioButton
       // 
-      this.radioButton3.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-      this.radioButton3.AutoSize = true;
-      this.radioButton3.Location = new System.Drawing.Point(11, 322);
-      this.radioButton3.Name = "radioButton3";
-      this.radioButton3.Size = new System.Drawing.Size(86, 17);
-      this.radioButton3.TabIndex = 5;
-      this.radioButton3.Text = "Tast IP/Port:";
-      this.radioButton3.UseVisualStyleBackColor = true;
-      this.radioButton3.CheckedChanged += new System.EventHandler(this.radioButton3_CheckedChanged);
+      this.hostRadioButton.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+      this.hostRadioButton.AutoSize = true;
+      this.hostRadioButton.Location = new System.Drawing.Point(11, 322);
+      this.hostRadioButton.Name = "hostRadioButton";
+      this.hostRadioButton.Size = new System.Drawing.Size(86, 17);
+      this.hostRadioButton.TabIndex = 5;
+      this.hostRadioButton.Text = "Tast IP/Port:";
+      this.hostRadioButton.UseVisualStyleBackColor = true;
+      this.hostRadioButton.CheckedChanged += new System.EventHandler(this.hostRadioButton_CheckedChanged);
       // 
       // serverTextBox
       // 
@@ -831,22 +831,22 @@ namespace Oppdatering
       this.label2.TabIndex = 0;
       this.label2.Text = "Navn:";
       // 
-      // groupBox1
+      // hostGroupBox
       // 
-      this.groupBox1.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
+      this.hostGroupBox.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left) 
             | System.Windows.Forms.AnchorStyles.Right)));
-      this.groupBox1.Controls.Add(this.msgNumericUpDown);
-      this.groupBox1.Controls.Add(this.label1);
-      this.groupBox1.Controls.Add(this.tfsNumericUpDown);
-      this.groupBox1.Controls.Add(this.serverTextBox);
-      this.groupBox1.Controls.Add(this.label8);
-      this.groupBox1.Controls.Add(this.label9);
-      this.groupBox1.Enabled = false;
-      this.groupBox1.Location = new System.Drawing.Point(9, 335);
-      this.groupBox1.Name = "groupBox1";
-      this.groupBox1.Size = new System.Drawing.Size(520, 71);
-      this.groupBox1.TabIndex = 10;
-      this.groupBox1.TabStop = false;
+      this.hostGroupBox.Controls.Add(this.msgNumericUpDown);
+      this.hostGroupBox.Controls.Add(this.label1);
+      this.hostGroupBox.Controls.Add(this.tfsNumericUpDown);
+      this.hostGroupBox.Controls.Add(this.serverTextBox);
+      this.hostGroupBox.Controls.Add(this.label8);
+      this.hostGroupBox.Controls.Add(this.label9);
+      this.hostGroupBox.Enabled = false;
+      this.hostGroupBox.Location = new System.Drawing.Point(9, 335);
+      this.hostGroupBox.Name = "hostGroupBox";
+      this.hostGroupBox.Size = new System.Drawing.Size(520, 71);
+      this.hostGroupBox.TabIndex = 10;
+      this.hostGroupBox.TabStop = false;
       // 
       // msgNumericUpDown
       // 
@@ -907,10 +907,10 @@ namespace Oppdatering
       this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
       this.ClientSize = new System.Drawing.Size(541, 453);
       this.Controls.Add(this.serverListView);
-      this.Controls.Add(this.radioButton2);
-      this.Controls.Add(this.radioButton3);
-      this.Controls.Add(this.groupBox1);
-      this.Controls.Add(this.radioButton1);
+      this.Controls.Add(this.existingRadioButton);
+      this.Controls.Add(this.hostRadioButton);
+      this.Controls.Add(this.hostGroupBox);
+      this.Controls.Add(this.newRadioButton);
       this.Controls.Add(this.newGroupBox);
       this.Controls.Add(this.okButton);
       this.Name = "MelrefenServerBrowser";
@@ -920,8 +920,8 @@ namespace Oppdatering
       ((System.ComponentModel.ISupportInitialize)(this.newNumSessionsNumericUpDown)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.newMSGPortNumericUpDown)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.newTFSPortNumericUpDown)).EndInit();
-      this.groupBox1.ResumeLayout(false);
-      this.groupBox1.PerformLayout();
+      this.hostGroupBox.ResumeLayout(false);
+      this.hostGroupBox.PerformLayout();
       ((System.ComponentModel.ISupportInitialize)(this.msgNumericUpDown)).EndInit();
       ((System.ComponentModel.ISupportInitialize)(this.tfsNumericUpDown)).EndInit();
       this.ResumeLayout(false);

@@ -185,7 +185,7 @@ namespace Melrefen.Tests
                             MelrefenServerBrowser browser = Application.OpenForms.OfType<MelrefenServerBrowser>().FirstOrDefault();
                             if (browser == null) return;
                             timer.Stop();
-                            TestEnv.Find<RadioButton>(browser, "radioButton3").Checked = true;
+                            TestEnv.Find<RadioButton>(browser, "hostRadioButton").Checked = true;
                             TestEnv.Find<NumericUpDown>(browser, "msgNumericUpDown").Value = port;
                             TestEnv.Find<Button>(browser, "okButton").PerformClick();
                         };
