@@ -59,7 +59,7 @@ namespace Oppdatering
             m_text = new Label();
 
             m_header.Location = new Point(0, 0);
-            m_header.Size = new Size((int)(211 - 1), m_height);
+            m_header.Size = new Size(210, m_height);
             m_header.BackColor = Color.FromArgb(225, 220, 220);
             m_header.BorderStyle = BorderStyle.FixedSingle;
             m_header.ImageAlign = ContentAlignment.MiddleRight;

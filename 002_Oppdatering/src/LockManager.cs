@@ -282,8 +282,7 @@ namespace Oppdatering
                         p = cmd.Substring(0, cmd.ToLower().IndexOf("lmsvc.exe") + "lmsvc.exe".Length);
                     }
                     else p = cmd;
-                    DirectoryInfo loc = new DirectoryInfo(Path.GetDirectoryName(p));
-                    return loc;
+                    return new DirectoryInfo(Path.GetDirectoryName(p));
                 }
             }
             return null;

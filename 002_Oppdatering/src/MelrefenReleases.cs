@@ -21,7 +21,7 @@ namespace Oppdatering
         private MelrefenVersion m_installed;
         private SystemInfo m_sysinfo;
 
-        private Dictionary<Version, NameAndVerStruct> m_releaseNames = new Dictionary<System.Version, MelrefenReleases.NameAndVerStruct>();
+        private Dictionary<Version, NameAndVerStruct> m_releaseNames = new Dictionary<Version, NameAndVerStruct>();
         private List<MelrefenReleaseItem> m_items = new List<MelrefenReleaseItem>();
         public List<MelrefenReleaseItem> Items
         {
@@ -57,10 +57,8 @@ namespace Oppdatering
                 // name and exe version.
                 if (m_releaseNames.ContainsKey(m_installed.DBVersion))
                 {
-                    NameAndVerStruct m_release = m_releaseNames[m_installed.DBVersion];
-                    string m_name = m_release.Name;
-                    Version ver = m_release.ExeVersion;
-                    m_installed.UpdateNameAndVersion(m_name, ver);
+                    NameAndVerStruct release = m_releaseNames[m_installed.DBVersion];
+                    m_installed.UpdateNameAndVersion(release.Name, release.ExeVersion);
                 }
                 ProcessItems();
             }
@@ -183,8 +181,7 @@ namespace Oppdatering
                 // entirely and is not added.
                 try
                 {
-                    string x = Tools.WebClient.DownloadString(releaseinfo);
-                    source.LoadXml(x);
+                    source.LoadXml(Tools.WebClient.DownloadString(releaseinfo));
                 }
                 catch 
                 {

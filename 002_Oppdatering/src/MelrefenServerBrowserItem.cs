@@ -23,7 +23,7 @@ namespace Oppdatering
         /// Starts as ServerType.New, the first enum member, because the constructor never assigns
         /// it.
         /// </summary>
-        private MelrefenServerBrowserItem.ServerType m_type;
+        private ServerType m_type;
         private int m_numsessions;
 
         public int ServiceVersion

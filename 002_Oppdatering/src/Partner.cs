@@ -481,13 +481,13 @@ namespace Oppdatering
             }
             if (m_zipfile != null && m_zipfile.Exists)
             {
-                using (ZipFile leZip = new ZipFile(m_zipfile.FullName))
+                using (ZipFile zip = new ZipFile(m_zipfile.FullName))
                 {
                     try
                     {
                         // Extracts into the partner's folder, overwriting files in place, so the
                         // partner must be stopped first or locked files make this throw.
-                        leZip.ExtractAll(this.m_path.DirectoryName, ExtractExistingFileAction.OverwriteSilently);
+                        zip.ExtractAll(this.m_path.DirectoryName, ExtractExistingFileAction.OverwriteSilently);
 
                         //Rename extracted file back to original name if needed
                         string executablename = string.Empty;
